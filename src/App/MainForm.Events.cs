@@ -1,0 +1,82 @@
+using System;
+using System.Windows.Forms;
+
+namespace App
+{
+	public sealed partial class AttendanceForm : Form
+	{
+		/// <summary>
+		/// Keys are ignored while the code box is read-only.
+		/// </summary>
+		async void OnCodeKeyDown(object sender, KeyEventArgs e)
+		{
+			if (tbCode.ReadOnly)
+			{
+				return;
+			}
+
+			string code = tbCode.Text.Trim();
+			if (e.KeyCode == Keys.Escape)
+			{
+				RefreshLog(ResourceLoader.GetValue(4348) != 0);
+				UpdateStatus(ResourceLoader.GetValue(4352) != 0);
+				return;
+			}
+
+			if (e.KeyCode != Keys.Enter)
+			{
+				return;
+			}
+
+			// Enter first clears the enrollment target, so a stale subscriber is never reused for
+			// the new code.
+			mHoveringreader_uid = 0u;
+			RefreshLog(ResourceLoader.GetValue(4364) != 0);
+			if (code.Length == 0)
+			{
+				UpdateStatus(ResourceLoader.GetValue(4368) != 0);
+				return;
+			}
+
+			await hubClient.SendAsync(string.Concat(BlobLoader.GetText(4012), code), null, null, ResourceLoader.GetValue(4372));
+		}
+
+		async void OnImportUserClick(object sender, EventArgs e)
+		{
+			CodeEntryDialog dialog = new CodeEntryDialog();
+			dialog.ShowDialog();
+			if (dialog.Code.Length == 0)
+			{
+				return;
+			}
+
+			string code = InputText.Normalize(dialog.Code);
+			RefreshLog(ResourceLoader.GetValue(4400) != 0);
+			long ticks = Globals.Clock.NowTicks();
+
+			uint sub;
+			if (mUserMsgDict.TryGetValue(code, out sub))
+			{
+				// A known code is recorded by subscriber id. An unknown code is sent to the hub as
+				// typed. Both carry no direction when prompting is on.
+				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3823), sub, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mLogicMode)), null, null, ResourceLoader.GetValue(4408));
+				RefreshLog(sub, ResourceLoader.GetValue(4424) != 0);
+				return;
+			}
+
+			await hubClient.SendAsync(string.Format(BlobLoader.GetText(4035), code, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mLogicMode)), null, null, ResourceLoader.GetValue(4432));
+		}
+
+		async void OnClearTemplateClick(object sender, EventArgs e)
+		{
+			// Clearing needs a selected subscriber.
+			if (mHoveringreader_uid == 0u)
+			{
+				RefreshLog(ResourceLoader.GetValue(4464) != 0);
+				return;
+			}
+
+			await hubClient.SendAsync(string.Format(BlobLoader.GetText(4070), mHoveringreader_uid), null, null, ResourceLoader.GetValue(4468));
+		}
+	}
+}
