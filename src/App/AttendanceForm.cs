@@ -60,6 +60,14 @@ namespace App
 		static DBreezeEngine dbreeze;
 		bool _messageShown;
 
+		HubClient hubClient;
+		FingerReader fingerReader;
+		CardReader cardReader;
+		CardMonitor cardMonitor;
+		SoundClip soundOk;
+		SoundClip soundError;
+		SoundClip soundNotice;
+
 		#endregion
 
 		#region constructor
@@ -141,6 +149,10 @@ namespace App
 			// The first character is a colour flag and is not displayed, so the text needs at
 			// least one character.
 			lbMode.ForeColor = text.Substring(0, 1) == BlobLoader.GetText(470) ? Color.Red : Color.Green;
+			if (mPlaySounds)
+			{
+				(lbMode.ForeColor == Color.Red ? soundError : soundNotice).Play();
+			}
 			lbMode.Text = text.Substring(1);
 			lbMode.Visible = true;
 			lbMode.BringToFront();
@@ -311,9 +323,120 @@ namespace App
 			}
 		}
 
+		// Clears the message; with all, the person and the history too.
+		void RefreshLog(bool all)
+		{
+			RefreshLog(string.Empty, 0);
+			if (all)
+			{
+				tbName.Text = tbCode.Text = string.Empty;
+				photoViewer.LoadImage(string.Empty);
+				dgEvents.Visible = false;
+				_clearPending = false;
+			}
+		}
+
+		// The message timer ran out.
+		void RefreshLog(object state)
+		{
+			_messageTimerActive = false;
+			RefreshLog(string.Empty, 0);
+		}
+
+		void RefreshLog(ViewMode mode)
+		{
+			mLogicMode = mode;
+		}
+
+		void RefreshLog(GRConstants code)
+		{
+			RefreshLog(string.Concat(BlobLoader.GetText(470), (int)code), 0);
+		}
+
+		void OnHighResTick()
+		{
+			DisplayDateTime();
+		}
+
+		void UpdateStatus()
+		{
+			tbStatusUser2.Text = ((ICardDevice)cardReader).Port;
+		}
+
+		void UpdateStatus(bool admin)
+		{
+			tbCode.ReadOnly = !admin;
+			buttonIdentify.Visible = buttonCapture.Visible = buttonEnroll.Visible = buttonAdmin.Visible = admin;
+			mIsEnrollMode = mIsEnrollMode && admin;
+		}
+
 		#endregion
 
 		#region server communication
+
+		async Task ConnectDevice()
+		{
+			fingerReader = new FingerReader();
+			hubClient = new HubClient(Globals.ServerAddress, Globals.ServerPort, OnHubReply);
+			await StartReader();
+		}
+
+		void StartPolling()
+		{
+			System.Windows.Forms.Timer poll = new System.Windows.Forms.Timer(components);
+			poll.Interval = 250;
+			poll.Tick += OnPollTick;
+			poll.Start();
+		}
+
+		async void OnPollTick(object sender, EventArgs e)
+		{
+			if (_pollBusy)
+			{
+				return;
+			}
+			_pollBusy = true;
+			try
+			{
+				if (_clearPending && --_clearCountdown == 0)
+				{
+					RefreshLog(true);
+				}
+				await ScanLoop();
+				// Kept passes go up every 256th poll.
+				if (++_scanCounter == 0)
+				{
+					await ExportLog();
+				}
+			}
+			catch (Exception ex)
+			{
+				if (_isConnMonitoring)
+				{
+					RefreshLog(string.Concat(BlobLoader.GetText(470), ex.Message), 3000);
+				}
+			}
+			finally
+			{
+				_pollBusy = false;
+			}
+		}
+
+		// Keeps a pass the hub did not take, for ExportLog to send later.
+		Task RefreshLog(uint sub, long ticks, byte direction)
+		{
+			LogTimeData data = new LogTimeData();
+			data.Sub = sub;
+			data.Ticks = ticks;
+			data.Direction = direction;
+			using (Transaction tran = dbreeze.GetTransaction())
+			{
+				Row<uint, string> last = tran.Max<uint, string>(BlobLoader.GetText(2435));
+				tran.Insert<uint, string>(BlobLoader.GetText(2435), last.Exists ? last.Key + 1 : 1u, JSON.Serialize(data));
+				tran.Commit();
+			}
+			return Task.CompletedTask;
+		}
 
 		async Task ExportLog()
 		{
@@ -354,6 +477,25 @@ namespace App
 		#endregion
 
 		#region identification methods
+
+		void RefreshLog(ConcurrentDictionary<uint, TemplateData> fingers, ref Array template, out uint sub)
+		{
+			foreach (KeyValuePair<uint, TemplateData> finger in fingers)
+			{
+				if (fingerReader.Identify(ref template, finger.Value.Template))
+				{
+					sub = finger.Key;
+					return;
+				}
+			}
+			sub = 0u;
+		}
+
+		void RefreshLog()
+		{
+			cardMonitor.CardRead += OnCardRead;
+			cardMonitor.Start();
+		}
 
 		async Task ScanLoop()
 		{
@@ -431,6 +573,7 @@ namespace App
 			{
 				mTransactionsToUpload[mPendingCard] = sub;
 				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3761), sub, mPendingCard), null, null, ResourceLoader.GetValue(4048));
+				mPendingCard = 0;
 				return;
 			}
 
@@ -478,6 +621,10 @@ namespace App
 				}, ResourceLoader.GetValue(4204));
 			}
 
+			if (mPlaySounds)
+			{
+				soundOk.Play();
+			}
 			RefreshLog(sub, ResourceLoader.GetValue(4220) != 0);
 		}
 

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
+using Jil;
+using PeldaRa;
 
 namespace App
 {
@@ -77,6 +80,78 @@ namespace App
 			}
 
 			await hubClient.SendAsync(string.Format(BlobLoader.GetText(4070), mHoveringreader_uid), null, null, ResourceLoader.GetValue(4468));
+		}
+
+		// Reads the hub's reply lines, fields split by '|'; a C line holds the card first.
+		void OnHubReply(string reply)
+		{
+			foreach (string line in reply.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] fields = line.Split('|');
+				uint sub = uint.Parse(fields[fields[0] == "C" ? 2 : 1]);
+				switch (fields[0])
+				{
+					case "S":
+						SubDictRec rec = new SubDictRec();
+						rec.Code = fields[2];
+						rec.Name = fields[3];
+						rec.Filename = fields[4];
+						rec.Photo = fields[5];
+						rec.FingerAdmin = int.Parse(fields[6]);
+						mSubDict[sub] = rec;
+						mUserMsgDict[InputText.Normalize(rec.Code)] = sub;
+						break;
+					case "F":
+						TemplateData finger;
+						if (fields[2].Length == 0)
+						{
+							mUserFingerDict.TryRemove(sub, out finger);
+							break;
+						}
+						finger.Template = TemplateCodec.Decode(fields[2]);
+						mUserFingerDict[sub] = finger;
+						break;
+					case "C":
+						mTransactionsToUpload[ulong.Parse(fields[1])] = sub;
+						break;
+					case "H":
+						RebuildLogGrid(JSON.Deserialize<List<TimeDirectionRec>>(fields[2], Options.Default));
+						break;
+					case "U":
+						// The code box picked this subscriber.
+						mHoveringreader_uid = sub;
+						RefreshLog(sub, false);
+						break;
+				}
+			}
+		}
+
+		async void OnCardRead(ulong card)
+		{
+			await _uiContext;
+			uint sub;
+			if (mTransactionsToUpload.TryGetValue(card, out sub))
+			{
+				await RefreshLog(sub);
+				return;
+			}
+			// An unknown card waits for the next identified finger.
+			mPendingCard = card;
+		}
+
+		void OnEnrollClick(object sender, EventArgs e)
+		{
+			if (mHoveringreader_uid != 0u)
+			{
+				ticks_counter = 0;
+				mIsEnrollMode = true;
+			}
+		}
+
+		void OnAdminClick(object sender, EventArgs e)
+		{
+			RefreshLog(true);
+			UpdateStatus(false);
 		}
 	}
 }
