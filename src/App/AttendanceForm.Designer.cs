@@ -32,7 +32,7 @@ namespace App
 		private System.Windows.Forms.Button buttonAdmin;
 
 		// Makes and lays out the window's controls, as the designer would.
-		void InitializeGrid()
+		void InitializeComponent()
 		{
 			components = new System.ComponentModel.Container();
 			Font = new Font(FontFamily.GenericSansSerif, 14F);

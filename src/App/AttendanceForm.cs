@@ -76,7 +76,7 @@ namespace App
 		{
 			HighResolutionTimerCallback callback = OnHighResTick;
 
-			InitializeGrid();
+			InitializeComponent();
 
 			// Captured on the thread that builds the form, so later awaits can return to it.
 			_uiContext = SynchronizationContext.Current;
