@@ -64,7 +64,7 @@ namespace App
 			dgEvents.ReadOnly = true;
 			dgEvents.AllowUserToAddRows = false;
 			buttonIdentify.Text = "Code";
-			buttonIdentify.Click += OnImportUserClick;
+			buttonIdentify.Click += OnCodeEntryClick;
 			buttonCapture.Text = "Clear";
 			buttonCapture.Click += OnClearTemplateClick;
 			buttonEnroll.Text = "Enroll";

@@ -21,8 +21,8 @@ namespace App
 			string code = tbCode.Text.Trim();
 			if (e.KeyCode == Keys.Escape)
 			{
-				RefreshLog(ResourceLoader.GetValue(4348) != 0);
-				UpdateStatus(ResourceLoader.GetValue(4352) != 0);
+				ClearDisplay(ResourceLoader.GetValue(4348) != 0);
+				ShowAdminView(ResourceLoader.GetValue(4352) != 0);
 				return;
 			}
 
@@ -34,17 +34,17 @@ namespace App
 			// Enter first clears the enrollment target, so a stale subscriber is never reused for
 			// the new code.
 			mHoveringreader_uid = 0u;
-			RefreshLog(ResourceLoader.GetValue(4364) != 0);
+			ClearDisplay(ResourceLoader.GetValue(4364) != 0);
 			if (code.Length == 0)
 			{
-				UpdateStatus(ResourceLoader.GetValue(4368) != 0);
+				ShowAdminView(ResourceLoader.GetValue(4368) != 0);
 				return;
 			}
 
 			await hubClient.SendAsync(string.Concat(BlobLoader.GetText(4012), code), null, null, ResourceLoader.GetValue(4372));
 		}
 
-		async void OnImportUserClick(object sender, EventArgs e)
+		async void OnCodeEntryClick(object sender, EventArgs e)
 		{
 			CodeEntryDialog dialog = new CodeEntryDialog();
 			dialog.ShowDialog();
@@ -54,7 +54,7 @@ namespace App
 			}
 
 			string code = InputText.Normalize(dialog.Code);
-			RefreshLog(ResourceLoader.GetValue(4400) != 0);
+			ClearDisplay(ResourceLoader.GetValue(4400) != 0);
 			long ticks = Globals.Clock.NowTicks();
 
 			uint sub;
@@ -63,7 +63,7 @@ namespace App
 				// A known code is recorded by subscriber id. An unknown code is sent to the hub as
 				// typed. Both carry no direction when prompting is on.
 				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3823), sub, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mLogicMode)), null, null, ResourceLoader.GetValue(4408));
-				RefreshLog(sub, ResourceLoader.GetValue(4424) != 0);
+				ShowSubscriber(sub, ResourceLoader.GetValue(4424) != 0);
 				return;
 			}
 
@@ -75,7 +75,7 @@ namespace App
 			// Clearing needs a selected subscriber.
 			if (mHoveringreader_uid == 0u)
 			{
-				RefreshLog(ResourceLoader.GetValue(4464) != 0);
+				ClearDisplay(ResourceLoader.GetValue(4464) != 0);
 				return;
 			}
 
@@ -120,7 +120,7 @@ namespace App
 					case "U":
 						// The code box picked this subscriber.
 						mHoveringreader_uid = sub;
-						RefreshLog(sub, false);
+						ShowSubscriber(sub, false);
 						break;
 				}
 			}
@@ -132,7 +132,7 @@ namespace App
 			uint sub;
 			if (mTransactionsToUpload.TryGetValue(card, out sub))
 			{
-				await RefreshLog(sub);
+				await RecordPass(sub);
 				return;
 			}
 			// An unknown card waits for the next identified finger.
@@ -150,8 +150,8 @@ namespace App
 
 		void OnAdminClick(object sender, EventArgs e)
 		{
-			RefreshLog(true);
-			UpdateStatus(false);
+			ClearDisplay(true);
+			ShowAdminView(false);
 		}
 	}
 }

@@ -97,12 +97,12 @@ namespace App
 			BackColor = ColorTranslator.FromHtml(Properties.Settings.Default.BackgroundColor);
 			
 			// Setup look and feel
-			tbCode.BackColor = tbName.BackColor = tbHour.BackColor = tbStatusUser2.BackColor = tbMinute.BackColor = buttonEnroll.BackColor = buttonAdmin.BackColor = buttonCapture.BackColor = buttonIdentify.BackColor = photoViewer.GetImagePath().BackColor = BackColor;
+			tbCode.BackColor = tbName.BackColor = tbHour.BackColor = tbStatusUser2.BackColor = tbMinute.BackColor = buttonEnroll.BackColor = buttonAdmin.BackColor = buttonCapture.BackColor = buttonIdentify.BackColor = photoViewer.GetPictureBox().BackColor = BackColor;
 
 			mIsFingerPrompt = Properties.Settings.Default.AskDirection;
 			if (!mIsFingerPrompt)
 			{
-				RefreshLog(ViewMode.In);
+				SetDirection(ViewMode.In);
 			}
 
 			mPlaySounds = Properties.Settings.Default.PlaySounds;
@@ -117,8 +117,8 @@ namespace App
 			{
 				cardReader = new CardReader();
 				cardMonitor = new CardMonitor(((ICardDevice)cardReader).Port);
-				RefreshLog();
-				UpdateStatus();
+				StartCardMonitor();
+				ShowCardPort();
 			}
 
 			ConfiguredTaskAwaitable connectTask = ConnectDevice().ConfigureAwait(false);
@@ -128,7 +128,7 @@ namespace App
 
 		#region messages and display
 
-		async void RefreshLog(string text, int durationMs)
+		async void ShowMessage(string text, int durationMs)
 		{
 			// An empty text is a clear request. It is ignored while a timed message is still
 			// showing.
@@ -162,11 +162,11 @@ namespace App
 			{
 				_messageTimerActive = true;
 				// One-shot timer: it fires once after durationMs and never repeats.
-				_messageTimer = new System.Threading.Timer(RefreshLog, null, durationMs, Timeout.Infinite);
+				_messageTimer = new System.Threading.Timer(OnMessageTimeout, null, durationMs, Timeout.Infinite);
 			}
 		}
 
-		async void RefreshLog(uint sub, bool resetScreen)
+		async void ShowSubscriber(uint sub, bool resetScreen)
 		{
 			// Zero means no subscriber.
 			if (sub == 0u)
@@ -324,9 +324,9 @@ namespace App
 		}
 
 		// Clears the message; with all, the person and the history too.
-		void RefreshLog(bool all)
+		void ClearDisplay(bool all)
 		{
-			RefreshLog(string.Empty, 0);
+			ShowMessage(string.Empty, 0);
 			if (all)
 			{
 				tbName.Text = tbCode.Text = string.Empty;
@@ -337,20 +337,20 @@ namespace App
 		}
 
 		// The message timer ran out.
-		void RefreshLog(object state)
+		void OnMessageTimeout(object state)
 		{
 			_messageTimerActive = false;
-			RefreshLog(string.Empty, 0);
+			ShowMessage(string.Empty, 0);
 		}
 
-		void RefreshLog(ViewMode mode)
+		void SetDirection(ViewMode mode)
 		{
 			mLogicMode = mode;
 		}
 
-		void RefreshLog(GRConstants code)
+		void ShowReaderError(GRConstants code)
 		{
-			RefreshLog(string.Concat(BlobLoader.GetText(470), (int)code), 0);
+			ShowMessage(string.Concat(BlobLoader.GetText(470), (int)code), 0);
 		}
 
 		void OnHighResTick()
@@ -358,12 +358,12 @@ namespace App
 			DisplayDateTime();
 		}
 
-		void UpdateStatus()
+		void ShowCardPort()
 		{
 			tbStatusUser2.Text = ((ICardDevice)cardReader).Port;
 		}
 
-		void UpdateStatus(bool admin)
+		void ShowAdminView(bool admin)
 		{
 			tbCode.ReadOnly = !admin;
 			buttonIdentify.Visible = buttonCapture.Visible = buttonEnroll.Visible = buttonAdmin.Visible = admin;
@@ -378,7 +378,7 @@ namespace App
 		{
 			fingerReader = new FingerReader();
 			hubClient = new HubClient(Globals.ServerAddress, Globals.ServerPort, OnHubReply);
-			await StartReader();
+			await LoadFromHub();
 		}
 
 		void StartPolling()
@@ -400,7 +400,7 @@ namespace App
 			{
 				if (_clearPending && --_clearCountdown == 0)
 				{
-					RefreshLog(true);
+					ClearDisplay(true);
 				}
 				await ScanLoop();
 				// Kept passes go up every 256th poll.
@@ -413,7 +413,7 @@ namespace App
 			{
 				if (_isConnMonitoring)
 				{
-					RefreshLog(string.Concat(BlobLoader.GetText(470), ex.Message), 3000);
+					ShowMessage(string.Concat(BlobLoader.GetText(470), ex.Message), 3000);
 				}
 			}
 			finally
@@ -423,7 +423,7 @@ namespace App
 		}
 
 		// Keeps a pass the hub did not take, for ExportLog to send later.
-		Task RefreshLog(uint sub, long ticks, byte direction)
+		Task KeepPass(uint sub, long ticks, byte direction)
 		{
 			LogTimeData data = new LogTimeData();
 			data.Sub = sub;
@@ -467,7 +467,7 @@ namespace App
 			}
 		}
 
-		async Task StartReader()
+		async Task LoadFromHub()
 		{
 			await hubClient.SendAsync(BlobLoader.GetText(2489), null, null, ResourceLoader.GetValue(3464));
 			await hubClient.SendAsync(BlobLoader.GetText(2504), null, null, ResourceLoader.GetValue(3480));
@@ -478,7 +478,7 @@ namespace App
 
 		#region identification methods
 
-		void RefreshLog(ConcurrentDictionary<uint, TemplateData> fingers, ref Array template, out uint sub)
+		void IdentifyFinger(ConcurrentDictionary<uint, TemplateData> fingers, ref Array template, out uint sub)
 		{
 			foreach (KeyValuePair<uint, TemplateData> finger in fingers)
 			{
@@ -491,7 +491,7 @@ namespace App
 			sub = 0u;
 		}
 
-		void RefreshLog()
+		void StartCardMonitor()
 		{
 			cardMonitor.CardRead += OnCardRead;
 			cardMonitor.Start();
@@ -506,7 +506,7 @@ namespace App
 				// kept.
 				if (result < 0)
 				{
-					RefreshLog((GRConstants)result);
+					ShowReaderError((GRConstants)result);
 					return;
 				}
 
@@ -517,7 +517,7 @@ namespace App
 					case GRConstants.GR_ENROLL_SUFFICIENT:
 						ticks_counter += 1;
 						// The number shown is one more than the samples counted so far.
-						RefreshLog(string.Concat(BlobLoader.GetText(3598), TextUtil.Clean(ticks_counter + 1), BlobLoader.GetText(3663)), ResourceLoader.GetValue(3980));
+						ShowMessage(string.Concat(BlobLoader.GetText(3598), TextUtil.Clean(ticks_counter + 1), BlobLoader.GetText(3663)), ResourceLoader.GetValue(3980));
 						// Forces completion once the sample count passes the limit, even if
 						// quality never reached good.
 						if (ticks_counter > ResourceLoader.GetValue(3984))
@@ -541,14 +541,14 @@ namespace App
 					return;
 				}
 
-				await UpdateStatus(mHoveringreader_uid);
-				UpdateStatus(ResourceLoader.GetValue(4016) != 0);
-				RefreshLog(ResourceLoader.GetValue(4020) != 0);
-				RefreshLog(BlobLoader.GetText(3684), ResourceLoader.GetValue(4024));
+				await SendTemplate(mHoveringreader_uid);
+				ShowAdminView(ResourceLoader.GetValue(4016) != 0);
+				ClearDisplay(ResourceLoader.GetValue(4020) != 0);
+				ShowMessage(BlobLoader.GetText(3684), ResourceLoader.GetValue(4024));
 				return;
 			}
 
-			RefreshLog(ResourceLoader.GetValue(4028) != 0);
+			ClearDisplay(ResourceLoader.GetValue(4028) != 0);
 			int status = fingerReader.Capture();
 			// Only these two capture results go on to matching. Any other result waits for the
 			// next poll.
@@ -559,11 +559,11 @@ namespace App
 
 			Array template = fingerReader.GetTemplate();
 			uint sub;
-			RefreshLog(mUserFingerDict, ref template, out sub);
+			IdentifyFinger(mUserFingerDict, ref template, out sub);
 			// Zero means the template matched no enrolled subscriber.
 			if (sub == 0u)
 			{
-				RefreshLog(BlobLoader.GetText(2828), ResourceLoader.GetValue(4040));
+				ShowMessage(BlobLoader.GetText(2828), ResourceLoader.GetValue(4040));
 				return;
 			}
 
@@ -577,10 +577,10 @@ namespace App
 				return;
 			}
 
-			await RefreshLog(sub);
+			await RecordPass(sub);
 		}
 
-		async Task RefreshLog(uint sub)
+		async Task RecordPass(uint sub)
 		{
 			long ticks = Globals.Clock.NowTicks();
 			SubDictRec rec;
@@ -595,8 +595,8 @@ namespace App
 			// An admin fingerprint opens the admin view instead of recording a pass.
 			if (rec.FingerAdmin == ResourceLoader.GetValue(4152))
 			{
-				RefreshLog(sub, ResourceLoader.GetValue(4156) != 0);
-				UpdateStatus(ResourceLoader.GetValue(4160) != 0);
+				ShowSubscriber(sub, ResourceLoader.GetValue(4156) != 0);
+				ShowAdminView(ResourceLoader.GetValue(4160) != 0);
 				return;
 			}
 
@@ -609,7 +609,7 @@ namespace App
 					// Closing the dialog without a direction records nothing.
 					if (dialog.Mode != ViewMode.None)
 					{
-						await RefreshLog(sub, ticks, (byte)dialog.Mode);
+						await KeepPass(sub, ticks, (byte)dialog.Mode);
 					}
 				}, ResourceLoader.GetValue(4188));
 			}
@@ -617,7 +617,7 @@ namespace App
 			{
 				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3858), sub, ticks, (byte)mLogicMode), null, async () =>
 				{
-					await RefreshLog(sub, ticks, (byte)mLogicMode);
+					await KeepPass(sub, ticks, (byte)mLogicMode);
 				}, ResourceLoader.GetValue(4204));
 			}
 
@@ -625,14 +625,14 @@ namespace App
 			{
 				soundOk.Play();
 			}
-			RefreshLog(sub, ResourceLoader.GetValue(4220) != 0);
+			ShowSubscriber(sub, ResourceLoader.GetValue(4220) != 0);
 		}
 
 		#endregion
 
 		#region enrollment methods
 
-		async Task UpdateStatus(uint sub)
+		async Task SendTemplate(uint sub)
 		{
 			// Sends the template built from the enroll samples for the selected subscriber.
 			byte[] template = fingerReader.GetEnrollTemplate();

@@ -15,7 +15,7 @@ namespace App
 			Controls.Add(mPicture);
 		}
 
-		public PictureBox GetImagePath()
+		public PictureBox GetPictureBox()
 		{
 			return mPicture;
 		}
