@@ -178,7 +178,7 @@ namespace Tests
 			Until(() => !((TextBox)Field("tbCode")).ReadOnly && ((Button)Field("buttonEnroll")).Visible);
 			t.Form.Invoke(new Action(() => ((TextBox)Field("tbCode")).Text = "b200"));
 			Call("OnCodeKeyDown", Field("tbCode"), new KeyEventArgs(Keys.Enter));
-			Until(() => (uint)Field("mHoveringreader_uid") == 2 && Text("tbName") == "Bela Nagy");
+			Until(() => (uint)Field("mSelectedSub") == 2 && Text("tbName") == "Bela Nagy");
 		}
 
 		[Fact]

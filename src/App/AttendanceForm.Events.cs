@@ -33,7 +33,7 @@ namespace App
 
 			// Enter first clears the enrollment target, so a stale subscriber is never reused for
 			// the new code.
-			mHoveringreader_uid = 0u;
+			mSelectedSub = 0u;
 			ClearDisplay(ResourceLoader.GetValue(4364) != 0);
 			if (code.Length == 0)
 			{
@@ -58,7 +58,7 @@ namespace App
 			long ticks = Globals.Clock.NowTicks();
 
 			uint sub;
-			if (mUserMsgDict.TryGetValue(code, out sub))
+			if (mCodeDict.TryGetValue(code, out sub))
 			{
 				// A known code is recorded by subscriber id. An unknown code is sent to the hub as
 				// typed. Both carry no direction when prompting is on.
@@ -73,13 +73,13 @@ namespace App
 		async void OnClearTemplateClick(object sender, EventArgs e)
 		{
 			// Clearing needs a selected subscriber.
-			if (mHoveringreader_uid == 0u)
+			if (mSelectedSub == 0u)
 			{
 				ClearDisplay(ResourceLoader.GetValue(4464) != 0);
 				return;
 			}
 
-			await hubClient.SendAsync(string.Format(BlobLoader.GetText(4070), mHoveringreader_uid), null, null, ResourceLoader.GetValue(4468));
+			await hubClient.SendAsync(string.Format(BlobLoader.GetText(4070), mSelectedSub), null, null, ResourceLoader.GetValue(4468));
 		}
 
 		// Reads the hub's reply lines, fields split by '|'; a C line holds the card first.
@@ -99,7 +99,7 @@ namespace App
 						rec.Photo = fields[5];
 						rec.FingerAdmin = int.Parse(fields[6]);
 						mSubDict[sub] = rec;
-						mUserMsgDict[InputText.Normalize(rec.Code)] = sub;
+						mCodeDict[InputText.Normalize(rec.Code)] = sub;
 						break;
 					case "F":
 						TemplateData finger;
@@ -112,14 +112,14 @@ namespace App
 						mUserFingerDict[sub] = finger;
 						break;
 					case "C":
-						mTransactionsToUpload[ulong.Parse(fields[1])] = sub;
+						mCardDict[ulong.Parse(fields[1])] = sub;
 						break;
 					case "H":
 						RebuildLogGrid(JSON.Deserialize<List<TimeDirectionRec>>(fields[2], Options.Default));
 						break;
 					case "U":
 						// The code box picked this subscriber.
-						mHoveringreader_uid = sub;
+						mSelectedSub = sub;
 						ShowSubscriber(sub, false);
 						break;
 				}
@@ -130,7 +130,7 @@ namespace App
 		{
 			await _uiContext;
 			uint sub;
-			if (mTransactionsToUpload.TryGetValue(card, out sub))
+			if (mCardDict.TryGetValue(card, out sub))
 			{
 				await RecordPass(sub);
 				return;
@@ -141,9 +141,9 @@ namespace App
 
 		void OnEnrollClick(object sender, EventArgs e)
 		{
-			if (mHoveringreader_uid != 0u)
+			if (mSelectedSub != 0u)
 			{
-				ticks_counter = 0;
+				mSampleCount = 0;
 				mIsEnrollMode = true;
 			}
 		}

@@ -26,16 +26,16 @@ namespace App
 		SynchronizationContext _uiContext;
 		AxGrFingerXCtrl mAxGrFingerXCtrl1;
 
-		int ticks_counter; // number of samples taken while enrolling a fingerprint
+		int mSampleCount; // number of samples taken while enrolling a fingerprint
 
-		uint mHoveringreader_uid; // subscriber selected for enrollment
+		uint mSelectedSub; // subscriber selected for enrollment
 		bool mIsEnrollMode;
 		bool mIsFingerPrompt = false; // ask for the direction of every record
 		ViewMode mLogicMode;
 		ConcurrentDictionary<uint, TemplateData> mUserFingerDict = new ConcurrentDictionary<uint, TemplateData>(); // linear dictionary from subscriber id to fingerprint
-		ConcurrentDictionary<string, uint> mUserMsgDict = new ConcurrentDictionary<string, uint>(); // linear dictionary user code to subscriber id
+		ConcurrentDictionary<string, uint> mCodeDict = new ConcurrentDictionary<string, uint>(); // linear dictionary user code to subscriber id
 		ConcurrentDictionary<uint, SubDictRec> mSubDict = new ConcurrentDictionary<uint, SubDictRec>(); // linear array from subscriber id to code, name, photo filename
-		ConcurrentDictionary<ulong, uint> mTransactionsToUpload = new ConcurrentDictionary<ulong, uint>(); // card number to subscriber id
+		ConcurrentDictionary<ulong, uint> mCardDict = new ConcurrentDictionary<ulong, uint>(); // card number to subscriber id
 
 		// Card Reader Variables
 		bool misCardRead;
@@ -515,12 +515,12 @@ namespace App
 				{
 					case GRConstants.GR_ENROLL_NOT_READY:
 					case GRConstants.GR_ENROLL_SUFFICIENT:
-						ticks_counter += 1;
+						mSampleCount += 1;
 						// The number shown is one more than the samples counted so far.
-						ShowMessage(string.Concat(BlobLoader.GetText(3598), TextUtil.Clean(ticks_counter + 1), BlobLoader.GetText(3663)), ResourceLoader.GetValue(3980));
+						ShowMessage(string.Concat(BlobLoader.GetText(3598), TextUtil.Clean(mSampleCount + 1), BlobLoader.GetText(3663)), ResourceLoader.GetValue(3980));
 						// Forces completion once the sample count passes the limit, even if
 						// quality never reached good.
-						if (ticks_counter > ResourceLoader.GetValue(3984))
+						if (mSampleCount > ResourceLoader.GetValue(3984))
 						{
 							done = true;
 						}
@@ -541,7 +541,7 @@ namespace App
 					return;
 				}
 
-				await SendTemplate(mHoveringreader_uid);
+				await SendTemplate(mSelectedSub);
 				ShowAdminView(ResourceLoader.GetValue(4016) != 0);
 				ClearDisplay(ResourceLoader.GetValue(4020) != 0);
 				ShowMessage(BlobLoader.GetText(3684), ResourceLoader.GetValue(4024));
@@ -571,7 +571,7 @@ namespace App
 			// attendance is recorded.
 			if (mPendingCard != 0)
 			{
-				mTransactionsToUpload[mPendingCard] = sub;
+				mCardDict[mPendingCard] = sub;
 				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3761), sub, mPendingCard), null, null, ResourceLoader.GetValue(4048));
 				mPendingCard = 0;
 				return;
