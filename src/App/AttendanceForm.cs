@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -74,19 +73,17 @@ namespace App
 
 		public AttendanceForm()
 		{
-			HighResolutionTimerCallback callback = OnHighResTick;
-
 			InitializeComponent();
 
 			// Captured on the thread that builds the form, so later awaits can return to it.
 			_uiContext = SynchronizationContext.Current;
 
 			this.Text = string.Concat(Globals.ApplicationName, BlobLoader.GetText(1420), Globals.ApplicationVersion);
-			_timer = new HighResolutionTimer(callback, 1);
+			_timer = new HighResolutionTimer(OnHighResTick, 1);
 			_timer.Start();
 			// Neither task is awaited. The constructor returns while the clock draws and the
 			// device connects.
-			ConfiguredTaskAwaitable ignoreTask = DisplayDateTime().ConfigureAwait(false);
+			DisplayDateTime();
 
 			_isConnMonitoring = Properties.Settings.Default.MsgOnNetFault;
 			mIsCardReader = Properties.Settings.Default.IsCardReader;
@@ -121,7 +118,7 @@ namespace App
 				ShowCardPort();
 			}
 
-			ConfiguredTaskAwaitable connectTask = ConnectDevice().ConfigureAwait(false);
+			ConnectDevice();
 			StartPolling();
 		}
 		#endregion
