@@ -62,12 +62,12 @@ namespace App
 			{
 				// A known code is recorded by subscriber id. An unknown code is sent to the hub as
 				// typed. Both carry no direction when prompting is on.
-				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3823), sub, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mLogicMode)), null, null, ResourceLoader.GetValue(4408));
+				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3823), sub, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mDirection)), null, null, ResourceLoader.GetValue(4408));
 				ShowSubscriber(sub, ResourceLoader.GetValue(4424) != 0);
 				return;
 			}
 
-			await hubClient.SendAsync(string.Format(BlobLoader.GetText(4035), code, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mLogicMode)), null, null, ResourceLoader.GetValue(4432));
+			await hubClient.SendAsync(string.Format(BlobLoader.GetText(4035), code, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mDirection)), null, null, ResourceLoader.GetValue(4432));
 		}
 
 		async void OnClearTemplateClick(object sender, EventArgs e)

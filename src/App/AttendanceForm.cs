@@ -30,7 +30,7 @@ namespace App
 		uint mSelectedSub; // subscriber selected for enrollment
 		bool mIsEnrollMode;
 		bool mIsFingerPrompt = false; // ask for the direction of every record
-		ViewMode mLogicMode;
+		ViewMode mDirection;
 		ConcurrentDictionary<uint, TemplateData> mUserFingerDict = new ConcurrentDictionary<uint, TemplateData>(); // linear dictionary from subscriber id to fingerprint
 		ConcurrentDictionary<string, uint> mCodeDict = new ConcurrentDictionary<string, uint>(); // linear dictionary user code to subscriber id
 		ConcurrentDictionary<uint, SubDictRec> mSubDict = new ConcurrentDictionary<uint, SubDictRec>(); // linear array from subscriber id to code, name, photo filename
@@ -342,7 +342,7 @@ namespace App
 
 		void SetDirection(ViewMode mode)
 		{
-			mLogicMode = mode;
+			mDirection = mode;
 		}
 
 		void ShowReaderError(GRConstants code)
@@ -585,7 +585,7 @@ namespace App
 			{
 				// The ticks are read once, before any hub call or dialog, so the recorded time is
 				// when the finger was identified, not when a direction was chosen.
-				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3786), sub, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mLogicMode)), null, null, ResourceLoader.GetValue(4168));
+				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3786), sub, ticks, (byte)(mIsFingerPrompt ? ViewMode.None : mDirection)), null, null, ResourceLoader.GetValue(4168));
 				return;
 			}
 
@@ -612,9 +612,9 @@ namespace App
 			}
 			else
 			{
-				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3858), sub, ticks, (byte)mLogicMode), null, async () =>
+				await hubClient.SendAsync(string.Format(BlobLoader.GetText(3858), sub, ticks, (byte)mDirection), null, async () =>
 				{
-					await KeepPass(sub, ticks, (byte)mLogicMode);
+					await KeepPass(sub, ticks, (byte)mDirection);
 				}, ResourceLoader.GetValue(4204));
 			}
 
